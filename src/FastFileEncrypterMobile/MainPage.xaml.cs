@@ -212,13 +212,12 @@ namespace FastFileEncrypterMobile
             try
             {
                 AES256CBC_Hashed encryptor = new AES256CBC_Hashed();
-                string tempCopy = encryptedFile;
-                using (FileStream fs = File.Create(tempCopy))
+                using (FileStream fs = File.Create(encryptedFile))
                 {
                     this.encInput.Seek(0, SeekOrigin.Begin);
                     this.encInput.CopyTo(fs);
                 }
-                success = encryptor.EncryptFile(tempCopy, pw);
+                success = encryptor.EncryptFile(encryptedFile, pw);
             }
             catch (Exception ex) { msg = "Failed to encrypt '" + file + "'! Initial copy failed:\r\n" + ex.Message; }
             if (!success)
@@ -257,13 +256,12 @@ namespace FastFileEncrypterMobile
             try
             {
                 AES256CBC_Hashed encryptor = new AES256CBC_Hashed();
-                string tempCopy = file;
-                using (FileStream fs = File.Create(tempCopy))
+                using (FileStream fs = File.Create(file))
                 {
                     this.decInput.Seek(0, SeekOrigin.Begin);
                     this.decInput.CopyTo(fs);
                 }
-                success = encryptor.DecryptFile(tempCopy, pw);
+                success = encryptor.DecryptFile(file, pw);
             }
             catch (Exception ex) { msg = "Failed to decrypt '" + encryptedFile + "'! Initial copy failed:\r\n" + ex.Message; }
             if (!success)
